@@ -379,9 +379,9 @@ public class GameController : MonoBehaviour
 	public void thumbDown() {
 		Debug.Log("THUMB DOWN!");
 		thumbsDown++;
-		// The count drives the state changes: the first press starts the hold timer and the
-		// release that brings it to 0 starts the run.
-		if(thumbsDown == 1){
+		// The count drives the state changes: the second press (both thumbs down) starts the hold
+		// timer and the release that brings it to 0 starts the run.
+		if(thumbsDown == 2){
 			bothThumbsDown();
 		}
 	}

@@ -181,9 +181,10 @@ public class StickControl : MonoBehaviour
             }
         }
 
-        // Builds the set after this one ahead of time. During the tutorial this only happens on a
-        // restart.
-        if(tutorialComplete || index == 0)
+        // Builds the set after this one ahead of time, while the active list has one. During the
+        // tutorial this only happens on a restart.
+        GameObject[] sets = tutorialComplete ? tower : tutorialTower;
+        if((tutorialComplete || index == 0) && index + 1 < sets.Length)
             _CreateNextSet(index + 1);
         
         // Keep the flip orientation across sections, since the States below are rebuilt.
@@ -196,7 +197,7 @@ public class StickControl : MonoBehaviour
         targetState = new State();
         blendStart = -1;
         invalidManueverBlend = false;
-        if((tower[index] && tutorialComplete) || (tutorialTower[index] && !tutorialComplete))
+        if(index < sets.Length && sets[index])
         {
             targetState = new State();
             actState = new State();
