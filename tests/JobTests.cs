@@ -15,9 +15,10 @@ public class JobTests {
 	static readonly string[] HoldBothThumbs = { "click OnPressThumbButton", "click OnPressThumbButton", "wait 2.2" };
 	readonly StringWriter log = new StringWriter();
 
-	void Load(bool tutorialComplete) {
+	void Load(bool tutorialComplete, int highScore = 0) {
 		PlayerPrefs.DeleteAll();
 		if (tutorialComplete) PlayerPrefs.SetInt("TutorialComplete", 1);
+		if (highScore > 0) PlayerPrefs.SetInt("highScore", highScore);
 		Console.SetOut(log);
 		Engine.levelBuilder = Scene0.Build;
 		Engine.LoadLevel(0);
@@ -43,10 +44,7 @@ public class JobTests {
 
 	[Fact]
 	public void Job01_LoadShowsMenuFirstTowerAndHighScore() {
-		PlayerPrefs.DeleteAll();
-		PlayerPrefs.SetInt("highScore", 7);
-		Engine.levelBuilder = Scene0.Build;
-		Engine.LoadLevel(0);
+		Load(false, 7);
 		Assert.True(Shown("MainMenuPanel"));
 		Assert.False(Shown("InGamePanel"));
 		Assert.Equal("7", Text("HighScore"));
