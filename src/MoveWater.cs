@@ -35,8 +35,8 @@ public class MoveWater : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(gc.GameState == 1 && tutorialComplete){
-			// Rise is driven by time since the last move, so lastMoveTime must be reset on start
-			// and resume or the water jumps by the paused time.
+			// Rise is driven by time since the last frame; lastMoveTime is kept current in every
+			// state, so the water goes on with no jump after a pause or a win blend.
 			float dif = Time.time - lastMoveTime;
 			Vector3 newPos = new Vector3(0, (dif) * moveVelocity , 0);
 			water.gameObject.transform.position += newPos;
@@ -50,9 +50,8 @@ public class MoveWater : MonoBehaviour {
 				gc.GameOver();
 				gameOver = true;
 			}
-			
-			lastMoveTime = Time.time;
 		}
+		lastMoveTime = Time.time;
 	}
 	
 	void OnPause() {

@@ -510,7 +510,7 @@ public class StickControl : MonoBehaviour
                 // played.
                 do
                 {
-                    int ind = (int)(Random.value * audios.Length);
+                    int ind = (int)(Random.value * audios.Length) % audios.Length;
                     AudioSource audio = (AudioSource)audios[ind];
 
                     if(audio.clip.name.LastIndexOf("drops") != -1)

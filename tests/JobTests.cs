@@ -150,8 +150,10 @@ public class JobTests {
 		Assert.Equal(4, Game.GameState);
 		Assert.True(Shown("WinPanel"));
 		Assert.Equal("egg1", Sprite("EggPicture"));
+		float water = Height("Water");
 		Do("wait 2");
 		Assert.Equal(1, Game.GameState);
+		Assert.InRange(Height("Water") - water, 0, 0.2f);
 		Assert.False(Shown("WinPanel"));
 		Assert.Equal(4.5f, Height("Stick"), 2);
 		Assert.True(Shown("InButton"));
