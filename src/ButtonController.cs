@@ -33,14 +33,14 @@ public class ButtonController : MonoBehaviour {
 	
 	private void OnLock() 
 	{
-		GameObject stickObject = GameObject.Find("Stick") as GameObject;
+		GameObject stickObject = GameObject.Find("Stick");
 		StickControl stick = stickObject.GetComponent(typeof(StickControl)) as StickControl;
 		stick.OnLock();
 	}
 	
 	private void OnIn()
 	{
-		GameObject stickObject = GameObject.Find("Stick") as GameObject;
+		GameObject stickObject = GameObject.Find("Stick");
 		StickControl stick = stickObject.GetComponent(typeof(StickControl)) as StickControl;
 		// Manoeuvre codes 4 and 5 are the same values the swipe handler in MenuHandler sends for
 		// up and down.
@@ -49,7 +49,7 @@ public class ButtonController : MonoBehaviour {
 	
 	private void OnOut()
 	{
-		GameObject stickObject = GameObject.Find("Stick") as GameObject;
+		GameObject stickObject = GameObject.Find("Stick");
 		StickControl stick = stickObject.GetComponent(typeof(StickControl)) as StickControl;
 		stick.OnManuever(5);
 	}

@@ -115,7 +115,7 @@ public class GameController : MonoBehaviour
 		
 		BroadcastMessage("OnStartGame");
 		
-		GameObject stickObject = GameObject.Find("Stick") as GameObject;
+		GameObject stickObject = GameObject.Find("Stick");
 	    StickControl stick = stickObject.GetComponent(typeof(StickControl)) as StickControl;
 		
 		stick.UpdateControls();
@@ -158,7 +158,7 @@ public class GameController : MonoBehaviour
 	
 		GameState = 4;
 		
-		GameObject stickObject = GameObject.Find("Stick") as GameObject;
+		GameObject stickObject = GameObject.Find("Stick");
    		StickControl stick = stickObject.GetComponent(typeof(StickControl)) as StickControl;
 		
 		stick.OnWin(currentCheckpoint);

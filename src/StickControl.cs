@@ -511,7 +511,7 @@ public class StickControl : MonoBehaviour
                 do
                 {
                     int ind = (int)(Random.value * audios.Length) % audios.Length;
-                    AudioSource audio = (AudioSource)audios[ind];
+                    AudioSource audio = audios[ind];
 
                     if(audio.clip.name.LastIndexOf("drops") != -1)
                     {
@@ -539,7 +539,7 @@ public class StickControl : MonoBehaviour
         // Every source with the "badmove" clip plays, not a random one.
         for (int i = 0; i < audios.Length; i++)
         {
-            AudioSource audio = (AudioSource)audios[i];
+            AudioSource audio = audios[i];
 
             if (audio.clip.name == "badmove")
             {
