@@ -38,17 +38,17 @@ public class CameraControl : MonoBehaviour {
 			actFlipTrackRatio = Mathf.LerpAngle(targetFlipTrackRatio, actFlipTrackRatio, 0.8f);
 			actFlipAngle = Mathf.LerpAngle(targetFlipAngle, actFlipAngle, 0.9f);
 			
-			Quaternion ending1 = new Quaternion();
+			Quaternion roll = new Quaternion();
 			// The flip ratio is scaled by 180 so a ratio of 1 becomes a half turn of roll.
-			ending1.eulerAngles = new Vector3 (0,0, camdeltaX + actFlipAngle  * 180.0f + actFlipTrackRatio);
+			roll.eulerAngles = new Vector3 (0,0, camdeltaX + actFlipAngle  * 180.0f + actFlipTrackRatio);
 			
-			Quaternion ending2 = new Quaternion();
-			ending2.eulerAngles = new Vector3 (camdeltaY,0,0);
+			Quaternion tilt = new Quaternion();
+			tilt.eulerAngles = new Vector3 (camdeltaY,0,0);
 			
 			// Roll is applied before the tilt; swapping the two multiplications tilts about a
 			// different axis.
-			transform.localRotation *= ending1;
-			transform.localRotation *= ending2;
+			transform.localRotation *= roll;
+			transform.localRotation *= tilt;
 		} 
 	}
 	

@@ -57,8 +57,8 @@ public class GameController : MonoBehaviour
 		r = new Dictionary<UIRect, int>(); 
 	}
 	
-	void setActiveRecursively(UIRect go, bool ac){
-		NGUITools.SetActive(go.gameObject, ac);
+	void setActiveRecursively(UIRect rect, bool active){
+		NGUITools.SetActive(rect.gameObject, active);
 	}
 	
 	void Update()

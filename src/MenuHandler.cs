@@ -18,9 +18,9 @@ public class MenuHandler : MonoBehaviour {
 	public void OnDrag(Vector2 offset)
 	{
 		// Drag distance the y offset must pass before a swipe counts.
-		float waittings = 15.0f;
+		float thresh = 15.0f;
 		
-		if(Mathf.Abs(offset.y) > waittings && canDrag){
+		if(Mathf.Abs(offset.y) > thresh && canDrag){
 			Debug.Log("I WAS DRAGGED!");
 			// Cleared so one press gives at most one manoeuvre until it is pressed again.
 			canDrag = false;
